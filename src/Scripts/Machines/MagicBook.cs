@@ -1,0 +1,65 @@
+using UnityEngine;
+using DG.Tweening;
+using System.Collections.Generic;
+
+public class MagicBook : Machine {
+    //類別宣告
+    public class MagicBookObj{
+        public string Path;
+        public bool IsShowHeadValue = true;
+    }
+    public List<MagicBookObj> ModelList = new List<MagicBookObj>();
+
+    public bool Enable = true;      //初始化
+
+    public override void InitializeMachine()
+    {
+        //沒事
+
+        //初始化
+        InitializeEvent();
+        CantSeeCell = false;
+        CB.CanAcross = false;
+    }
+
+    //單純點角色
+    public override void Click() {
+        if (Enable && IsNeighbor()) {
+
+            //打亂
+            MagicBookObj RandModel_Path;
+            string CheckerStr = Preference.Get("ModelPath","Rabbit");
+            if (ModelList.Count == 1 && ModelList[0].Path == CheckerStr) {
+                RandModel_Path = ModelList[0];
+            } else {
+                do{
+                    RandModel_Path = ModelList[Random.Range(0, ModelList.Count)];
+                }while(RandModel_Path.Path == CheckerStr);
+            }
+
+            //跳一下
+            Sequence JumpUp = DOTween.Sequence()
+            .Append(RealModel.transform.DOJump(GM.MainChar.transform.position, 30, 1, 1.5f))
+            .Join(RealModel.transform.DORotate(new Vector3(360, -360, 360), 1.5f,RotateMode.Fast).SetRelative())
+            .Join(RealModel.transform.DOScale(0, 1f).SetDelay(0.5f));
+            //主角動畫 & 結束
+            Sequence ColorOn = DOTween.Sequence()
+            .Append(GM.MainCharScp.P.transform.DOShakeScale(1f, 1f, 10, 90f))
+            .AppendCallback(()=> {
+                GM.MainCharScp.SetCharModel(RandModel_Path.Path);
+                GM.MainCharScp.SetHeadValue(RandModel_Path.IsShowHeadValue);
+                Enable = false;     //關閉
+            })
+            .Append(GM.MainCharScp.P.transform.DOShakeScale(1f, 0.5f, 10, 90f))
+            .AppendCallback(() => {
+                GM.AchiAddOnce("MagicBook_"+ RandModel_Path.Path.Replace("Decoration/",string.Empty));
+                CB.CanAcross = true;
+            });
+            //表演開始
+            DOTween.Sequence()
+            .Append(JumpUp)
+            .Append(ColorOn)
+            .Play();
+        }
+    }
+}
