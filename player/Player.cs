@@ -121,7 +121,7 @@ public partial class Player
         Vector2 Mid = new Vector2(240, 400);
         for (int i = 0; i <= 10; i++)
         {
-            Vector2 Half = new Vector2(50 + D / 2 * i / 10, 0);
+            Vector2 Half = new Vector2((100 + Math.Abs(D) + D * i / 10) / 2, 0);
             TouchPhase Phase = i == 0 ? TouchPhase.Began : TouchPhase.Moved;
             Input.Set(Mid, false, false, new Touch { position = Mid - Half, phase = Phase }, new Touch { position = Mid + Half, phase = Phase });
             Host.Frame();
@@ -148,8 +148,9 @@ public partial class Player
                 foreach (int X in Xs) SB.Append((Shown(X, Y) ? Token(Cell.Net[X, Y]) : "").PadLeft(5));
                 SB.AppendLine();
             }
-            SB.AppendLine("@ character, G gate, P piston (^ raised), S switch, B bridge, K cookie, W wormhole, C converter, M magic book, N NPC, # blocking decoration, * decoration, +n/-n cell value, ^h height");
+            SB.AppendLine("@ character, G gate, P piston, S switch, B bridge, K cookie, W wormhole, C converter, M magic book, N NPC, * decoration, x can't be crossed, +n/-n cell value, ^h height");
             SB.AppendLine("character: value " + Char.MainValue + ", steps " + Char.StepValue + ", model " + Preference.Get("ModelPath", "Rabbit"));
+            SB.AppendLine("view: turned " + Char.LookRotate.ToString("0") + " degrees, camera size " + GM.MainCam.orthographicSize.ToString("0"));
         }
         foreach (GameObject G in Host.Objects)
         {
@@ -169,7 +170,7 @@ public partial class Player
         switch (CB.CellMachine)
         {
             case ConditionalGate G: T += "G" + G.ConditionalValue; break;
-            case Piston P: T += P.IsStand ? "P^" : "P"; break;
+            case Piston: T += "P"; break;
             case PistonSwitch: T += "S"; break;
             case Bridge: T += "B"; break;
             case CookieFloor: T += "K"; break;
@@ -178,7 +179,8 @@ public partial class Player
             case MagicBook: T += "M"; break;
         }
         if (CB.CellNPC != null) T += "N";
-        else if (CB.CellDecorationEvent.Count > 0) T += CB.CanAcross ? "*" : "#";
+        else if (CB.CellDecorationEvent.Count > 0) T += "*";
+        if (!CB.CanAcross) T += "x";
         if (CB.Value != 0) T += CB.Value.ToString("+0;-0");
         if (CB.Height != 0) T += "^" + CB.Height;
         return T == "" ? "." : T;

@@ -236,13 +236,13 @@ public partial class Player
         Btn("Enter", GateDiv.transform, Gate.EnterThisMap, "UI_Enter");
 
         // Menus
-        UI.InfoBox = Panel("InfoBox", MenuCanvas, false);
+        UI.InfoBox = Panel("InfoBox", GameCanvas, false);
         Label("InfoTitle", UI.InfoBox.transform, "UI_Info");
         Gate.MenuMapIndex = Label("MenuMapIndex", UI.InfoBox.transform);
         Gate.MenuMapTitle = Label("MenuMapTitle", UI.InfoBox.transform);
         Gate.MenuMapTitle.gameObject.AddComponent<LocalLanguage>();
         UI.ModelTxt = Label("DeviceModel", UI.InfoBox.transform);
-        UI.SelectBox = Panel("SelectBox", MenuCanvas, false);
+        UI.SelectBox = Panel("SelectBox", GameCanvas, false);
         Btn("Back", UI.SelectBox.transform, UI.FadeMapPoolFade, "UI_Back");
 
         UI.SettingBox = Panel("SettingBox", MenuCanvas, false);

@@ -897,7 +897,7 @@ public class NPCUI : MonoBehaviour
                 GM.UIClickScp.PopPic(InSp, string.Empty);
                 break;
             case "AddStep":
-                GM.MainCharScp.MainValue += int.Parse(RightStr);
+                GM.MainCharScp.StepValue += int.Parse(RightStr);
                 break;
             case "Achi":
                 GM.AchiAddOnce(RightStr);
