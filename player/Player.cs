@@ -48,17 +48,17 @@ public partial class Player
                 Button B = Active<Button>(W[1]);
                 if (B == null || !B.enabled) Host.Out.WriteLine("no button " + W[1]);
                 else B.onClick.Invoke();
-                Host.Run(0.1f);
+                Host.Run(0.5f);
                 break;
             case "slide":
                 Slider S = Active<Slider>(W[1]);
                 if (S == null) Host.Out.WriteLine("no slider " + W[1]);
                 else S.value = Num(W[2]);
-                Host.Run(0.1f);
+                Host.Run(0.5f);
                 break;
             case "key":
                 Input.SetKeyUp(Enum.Parse<KeyCode>(W[1]));
-                Host.Run(0.1f);
+                Host.Run(0.5f);
                 break;
             case "wait":
                 Host.Run(Num(W[1]));
