@@ -252,6 +252,7 @@ public class JobTests : PlayerTest
         Assert.Equal(1, Achi("ZeroGate"));
         Run("wait 3");
         Assert.True(P.UI.IsAchievementShow);
+        Assert.Equal("Achievement_Open", P.UI.AchiAni.Playing);
         Assert.Equal("通過第一個關卡", P.UI.AchiKey.TargetText.text);
         Assert.True(P.Achi.AchiUIList["ZeroGate"].Active);
         Assert.True(P.Achi.AchiUIList["FirstPass"].Active);
@@ -264,9 +265,11 @@ public class JobTests : PlayerTest
     public void Progress_IsSavedAcrossStarts()
     {
         Enter();
+        P.Char.SetCharModel("Cat");
         Walk(5, 5, 6, 5, 7, 5, 8, 5, 9, 5);
         Run("wait 3", "quit");
         Restart();
+        Assert.Equal("Cat(Clone)", P.Char.P.transform.GetChild(0).name);
         Assert.True(P.UI.PieceList["0-2"].IsAct);
         Assert.Equal(1, Achi("PassLevel"));
         Assert.True(P.Achi.AchiUIList["FirstPass"].Active);

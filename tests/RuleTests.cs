@@ -76,9 +76,10 @@ public class RuleTests : PlayerTest
     {
         Enter();
         Walk(5, 5, 6, 5, 7, 5, 8, 5);
-        Assert.True(CellAt(9, 5).CanAcross);
+        Animator Gate = CellAt(9, 5).CellMachine.Model.GetComponent<Animator>();
+        Assert.True(CellAt(9, 5).CanAcross && Gate.GetBool("Open"));
         P.Char.MainValue = 2;
-        Assert.False(CellAt(9, 5).CanAcross);
+        Assert.False(CellAt(9, 5).CanAcross || Gate.GetBool("Open"));
         Walk(9, 5);
         Assert.Equal(new CellPos(8, 5), At);
         Assert.Equal("閘門只為相同的數字開啟。", Noti);

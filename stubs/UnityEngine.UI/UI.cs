@@ -40,8 +40,8 @@ namespace UnityEngine.UI
 
         float current;
 
-        public float minValue { get; set; } = 0f;
-        public float maxValue { get; set; } = 1f;
+        public float minValue { get; } = 0f;
+        public float maxValue { get; } = 1f;
         public SliderEvent onValueChanged { get; set; } = new SliderEvent();
 
         public float value

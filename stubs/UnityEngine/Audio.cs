@@ -26,8 +26,6 @@ namespace UnityEngine
 
         public void Stop() => playing = false;
 
-        public void Pause() => playing = false;
-
         public void PlayOneShot(AudioClip clip, float volumeScale) => Sound(clip);
 
         void Sound(AudioClip c)

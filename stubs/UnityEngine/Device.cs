@@ -22,7 +22,6 @@ namespace UnityEngine
 
     public static class Debug
     {
-        public static void Log(object message) => Host.Out.WriteLine(message);
         public static void LogWarning(object message) => Host.Out.WriteLine("warning: " + message);
         public static void LogError(object message) => Host.Out.WriteLine("error: " + message);
     }

@@ -9,7 +9,6 @@ namespace UnityEngine
 {
     public static class Time
     {
-        public static float time => (float)Host.time;
         public static float deltaTime { get; internal set; } = Host.FrameTime;
         public static int frameCount { get; internal set; }
     }
@@ -213,7 +212,6 @@ namespace UnityEngine
 
         internal static void Register(GameObject g)
         {
-            g.seq = nextSeq++;
             gameObjects.Add(g);
         }
 

@@ -51,7 +51,6 @@ namespace UnityEngine
     {
         internal readonly List<Component> components = new List<Component>();
         internal Transform tr;
-        internal int seq;
         bool active = true;
         string goName;
 
@@ -231,11 +230,7 @@ namespace UnityEngine
             set => go.name = value;
         }
 
-        public string tag
-        {
-            get => go.tag;
-            set => go.tag = value;
-        }
+        public string tag => go.tag;
 
         public T GetComponent<T>() => go.GetComponent<T>();
         public T[] GetComponents<T>() => go.GetComponents<T>();

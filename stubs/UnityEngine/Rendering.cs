@@ -8,7 +8,7 @@ namespace UnityEngine
         public int pixelWidth => Screen.width;
         public int pixelHeight => Screen.height;
 
-        public Ray ScreenPointToRay(Vector3 position) => new Ray(new Vector3(position.x, 0, position.y), Vector3.down);
+        public Ray ScreenPointToRay(Vector3 position) => new Ray(new Vector3(position.x, 0, position.y));
     }
 
     public enum LightShadows
@@ -68,11 +68,6 @@ namespace UnityEngine
                     shared = instance;
                 }
                 return instance;
-            }
-            set
-            {
-                shared = value;
-                instance = value;
             }
         }
 
@@ -140,9 +135,9 @@ namespace UnityEngine
 
     public class ParticleSystem : Component
     {
-        public bool isPlaying { get; private set; }
-
-        public void Play() => isPlaying = true;
+        public void Play()
+        {
+        }
     }
 
     public sealed class CanvasGroup : Component
