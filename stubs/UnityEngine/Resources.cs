@@ -46,22 +46,14 @@ namespace UnityEngine
             {
                 case ".xml":
                 case ".txt":
-                case ".json":
-                case ".csv":
-                case ".bytes":
                     asset = new TextAsset(name, File.ReadAllText(file));
                     break;
                 case ".png":
-                case ".jpg":
-                case ".jpeg":
-                case ".psd":
-                case ".tga":
                     Texture2D texture = new Texture2D(0, 0) { name = name };
                     asset = type == typeof(Sprite) ? new Sprite(name) : texture;
                     break;
                 case ".wav":
                 case ".ogg":
-                case ".mp3":
                     asset = new AudioClip(name);
                     break;
                 case ".mat":
