@@ -92,9 +92,12 @@ public class JobTests : PlayerTest
         Assert.Equal("活塞還豎著，先找到它的開關。", Noti);
         Walk(4, 7);
         Run("wait 3");
-        Assert.False(((Piston)CellAt(3, 6).CellMachine).IsStand);
+        Piston Lowered = (Piston)CellAt(3, 6).CellMachine;
+        Assert.False(Lowered.IsStand);
         Walk(3, 6);
         Assert.Equal(new CellPos(3, 6), At);
+        Lowered.SetStandPos(false);
+        Assert.Equal(0f, Lowered.Model.transform.localPosition.y);
     }
 
     [Fact]
@@ -138,6 +141,9 @@ public class JobTests : PlayerTest
         Walk(5, 6);
         Assert.Equal(1, P.Char.MainValue);
         Assert.Contains("♪ Convert", Out.ToString());
+        CellAt(5, 6).CleanMachine();
+        Walk(5, 6);
+        Assert.Equal(1, P.Char.MainValue);
     }
 
     [Fact]
@@ -222,7 +228,11 @@ public class JobTests : PlayerTest
     public void Language_SwitchesEveryText()
     {
         Enter();
-        Run("press Info", "press Setting", "press en");
+        UnityEngine.UI.Text Gone = new GameObject("Gone").AddComponent<UnityEngine.UI.Text>();
+        Gone.gameObject.AddComponent<LocalLanguage>().SetKey("UI_Info");
+        Object.Destroy(Gone.gameObject);
+        Run("wait 1", "press Info", "press Setting", "press en");
+        Assert.Equal("資訊", Gone.text);
         Assert.Equal("Battery saving", P.GM.BatteryScp.GetComponent<UnityEngine.UI.Text>().text);
         Assert.Equal("Bunny", P.GM.NPCUIScp.NPCList["Bunny"].NPCName);
         Run("press zh-tw");

@@ -184,7 +184,7 @@ public class UI_Click : MonoBehaviour
 		ShineImg = GameManager.GM.UIClickScp.MapPoolShine.GetComponent<Image>();
 	}
 
-	void FixedUpdate()
+	void Update()
 	{
 		if(Input.GetKeyUp(KeyCode.Escape))
 		{

@@ -45,6 +45,10 @@ public class LocalLanguage : MonoBehaviour {
         IsInitialized = true;
     }
 
+    void OnDestroy() {
+        Setter.LocalFunc -= FreshText;
+    }
+
     /// <summary>
     /// 給非Awake時使用
     /// </summary>

@@ -107,8 +107,21 @@ public abstract class Machine : MonoBehaviour {
     }
 
     protected void SimpleKill() {
+        MainCharScript MC = GM.MainCharScp;
+        MC.ArriveCellEvent = Unlink(MC.ArriveCellEvent);
+        MC.RunFinishEvent = Unlink(MC.RunFinishEvent);
+        MC.ValueChangeEvent = Unlink(MC.ValueChangeEvent);
+        MC.ClickSelf = Unlink(MC.ClickSelf);
         CantSeeCell = false;
         Destroy(Model);
         Destroy(this);
+    }
+
+    //移除此機關向角色報名的事件
+    private MainCharScript.BallEvent Unlink(MainCharScript.BallEvent Event) {
+        foreach (System.Delegate D in Event.GetInvocationList()) {
+            if (D.Target == (object)this) Event -= (MainCharScript.BallEvent)D;
+        }
+        return Event;
     }
 }

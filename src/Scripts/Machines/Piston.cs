@@ -71,7 +71,7 @@ public class Piston : Machine {
     public void SetStandPos(bool SetValue) {
         Vector3 Stand = new Vector3{
             x = 0,
-            y = MoveHeight/5,
+            y = (SetValue)? MoveHeight/5 : 0,
         };
         Model.transform.localPosition = Stand;
         SetCanAcross(!SetValue);
