@@ -101,7 +101,6 @@ namespace UnityEngine
                 }
             }
             RunMessage("Update");
-            RunMessage("FixedUpdate");
 
             Invocation[] due = invokes.Where(i => i.frame < Time.frameCount && time + Epsilon >= i.due).OrderBy(i => i.due).ToArray();
             foreach (Invocation i in due)
