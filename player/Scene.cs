@@ -104,7 +104,7 @@ public partial class Player
         SavingPower Saving = Managers.AddComponent<SavingPower>();
         MasterControl Master = Managers.AddComponent<MasterControl>();
         GM.MapingScp = Mp; GM.UIClickScp = UI; GM.MapGateScp = Gate; GM.TouchScp = Touch; GM.GyroScp = Gy;
-        GM.NPCUIScp = Npcui; GM.AchiManagerScp = Achi; GM.SavingPoverScp = Saving;
+        GM.NPCUIScp = Npcui; GM.AchiManagerScp = Achi; GM.SavingPowerScp = Saving;
         Mp.GM = UI.GM = Gate.GM = Touch.GM = Gy.GM = Npcui.GM = GM;
         Set(Master, "GM", GM);
         Set(Master, "UIClickScp", UI);
@@ -119,7 +119,7 @@ public partial class Player
 
         // World
         Light Sun = Go("Light", null).AddComponent<Light>();
-        Mp.SenceLight = new Light[] { Sun };
+        Mp.SceneLight = new Light[] { Sun };
         GM.SoundDiv = Go("SoundDiv", null);
         GameObject World = Go("Game", null);
         GM.GameDiv = World;
@@ -186,7 +186,7 @@ public partial class Player
         GM.BatteryScp = Label("Battery", GameCanvas, "UI_Battery").gameObject.AddComponent<BatteryAndTime>();
         GM.CamFade = Ui<Image>("CamFade", GameCanvas);
         GM.CamFade.color = Color.black;
-        Mp.Am_Fliter = Ui<Image>("Am_Fliter", GameCanvas);
+        Mp.Am_Filter = Ui<Image>("Am_Filter", GameCanvas);
 
         // In game bar
         Mp.GameUI = Go("GameUI", GameCanvas, true, true);

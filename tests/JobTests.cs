@@ -210,7 +210,7 @@ public class JobTests : PlayerTest
         Assert.True(P.UI.SettingBox.gameObject.activeSelf);
         Assert.True(P.Audio.BGMSource.mute && P.Audio.MapPoolBGM.mute && P.Audio.SoundSource.mute);
         Assert.Equal(0.3f, AudioManager.BGMVolume);
-        Assert.Equal(LightShadows.Hard, P.Mp.SenceLight[0].shadows);
+        Assert.Equal(LightShadows.Hard, P.Mp.SceneLight[0].shadows);
         Assert.False(P.Mp.MainAmplifyColor.enabled);
         Run("press Setting", "press Achievement", "wait 1");
         Assert.True(P.UI.AchievementBox.gameObject.activeSelf);

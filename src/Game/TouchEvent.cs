@@ -246,7 +246,7 @@ public class TouchEvent : MonoBehaviour
             if (!IsCharClick && !GM.MainCharScp.ClickSelfLock)
             {
                 float AniTime = 0.3f;
-                GM.MainCharScp.CharClickAinTime = AniTime;
+                GM.MainCharScp.CharClickAniTime = AniTime;
                 GM.MainCharScp.ClickSelf();
                 IsCharClick = true;
                 Invoke("SetIsCharClick", AniTime);

@@ -17,10 +17,10 @@ public class MapStruct
     /// <summary> 地圖使用的音效 </summary>
     List<string> SoundList;
     /// <summary> 著色器濾鏡 A </summary>
-    Texture AmplifyColorFliter_A;
+    Texture AmplifyColorFilter_A;
     /// <summary> 著色器濾鏡 B </summary>
-    Texture AmplifyColorFliter_B;
-    float AmplifyColorFliter_Amount;
+    Texture AmplifyColorFilter_B;
+    float AmplifyColorFilter_Amount;
 
     /// <summary> 地圖名稱 </summary>
     public string LoadMapName;
@@ -206,8 +206,8 @@ public class MapStruct
                 if (path.Length < 10 || path.Substring(0, 10) != "Map/Color/")
                     path = "Map/Color/" + path;
 
-                TreeReader LinkXamlDoc = new TreeReader(Resources.Load<TextAsset>(path).text);
-                node = LinkXamlDoc.Root.GetItem("Color");// 色票讀取
+                TreeReader LinkXmlDoc = new TreeReader(Resources.Load<TextAsset>(path).text);
+                node = LinkXmlDoc.Root.GetItem("Color");// 色票讀取
 
                 if (node != null)
                 {
@@ -215,9 +215,9 @@ public class MapStruct
                     ITree LutNode = node.GetItem("AmplifyLUT");
                     if (LutNode != null)
                     {
-                        AmplifyColorFliter_A = LutNode["A"] != string.Empty ? Resources.Load(LUT + LutNode["A"]) as Texture : null;
-                        AmplifyColorFliter_B = LutNode["B"] != string.Empty ? Resources.Load(LUT + LutNode["B"]) as Texture : null;
-                        AmplifyColorFliter_Amount = NullCheck(LutNode["Amount"], 0f);
+                        AmplifyColorFilter_A = LutNode["A"] != string.Empty ? Resources.Load(LUT + LutNode["A"]) as Texture : null;
+                        AmplifyColorFilter_B = LutNode["B"] != string.Empty ? Resources.Load(LUT + LutNode["B"]) as Texture : null;
+                        AmplifyColorFilter_Amount = NullCheck(LutNode["Amount"], 0f);
                     }
 
                     // 以Swatch里內顏色色碼解析顏色值
@@ -255,9 +255,9 @@ public class MapStruct
                 ITree LutNode = node.GetItem("AmplifyLUT");
                 if (LutNode != null)
                 {
-                    AmplifyColorFliter_A = LutNode["A"] != string.Empty ? Resources.Load(LUT + LutNode["A"]) as Texture : null;
-                    AmplifyColorFliter_B = LutNode["B"] != string.Empty ? Resources.Load(LUT + LutNode["B"]) as Texture : null;
-                    AmplifyColorFliter_Amount = NullCheck(LutNode["Amount"], 0f);
+                    AmplifyColorFilter_A = LutNode["A"] != string.Empty ? Resources.Load(LUT + LutNode["A"]) as Texture : null;
+                    AmplifyColorFilter_B = LutNode["B"] != string.Empty ? Resources.Load(LUT + LutNode["B"]) as Texture : null;
+                    AmplifyColorFilter_Amount = NullCheck(LutNode["Amount"], 0f);
                 }
                 
                 // 以Swatch里內顏色色碼解析顏色值
@@ -474,14 +474,14 @@ public class MapStruct
         if (!IsRestart)
         {
             // 著色器濾鏡
-            if (Mp.MainAmplifyColor != null && AmplifyColorFliter_A != null)
+            if (Mp.MainAmplifyColor != null && AmplifyColorFilter_A != null)
             {
-                Mp.MainAmplifyColor.LutTexture = AmplifyColorFliter_A;
-                if (AmplifyColorFliter_B != null)
+                Mp.MainAmplifyColor.LutTexture = AmplifyColorFilter_A;
+                if (AmplifyColorFilter_B != null)
                 {
-                    Mp.MainAmplifyColor.LutBlendTexture = AmplifyColorFliter_B;
+                    Mp.MainAmplifyColor.LutBlendTexture = AmplifyColorFilter_B;
                 }
-                Mp.MainAmplifyColor.BlendAmount = Mathf.Clamp01(AmplifyColorFliter_Amount);
+                Mp.MainAmplifyColor.BlendAmount = Mathf.Clamp01(AmplifyColorFilter_Amount);
             }
             
             // 環境光
@@ -495,7 +495,7 @@ public class MapStruct
             // 日光
             if (DicCheck("Light"))
             {
-                Mp.SenceLight[0].color = SwatchesList["Light"][0];
+                Mp.SceneLight[0].color = SwatchesList["Light"][0];
             }
             // Cell色
             if (DicCheck("Cell"))
@@ -528,8 +528,8 @@ public class MapStruct
                 Color FilterColor = SwatchesList["Filter"][0];
                 if (FilterColor.a == 1f)
                     FilterColor.a = 0.1f;
-                FilterColor.a *= GM.Am_Fliter_Alpha;
-                Mp.Am_Fliter.DOColor(FilterColor, 1f);
+                FilterColor.a *= GM.Am_Filter_Alpha;
+                Mp.Am_Filter.DOColor(FilterColor, 1f);
             }
 
             // 上拉UI色
@@ -571,8 +571,8 @@ public class MapStruct
         #endregion
         
         // 日光角度
-        Mp.SenceLight[0].transform.localRotation = Quaternion.Euler(LightAngle, 0, 0);
-        Mp.SenceLight[0].shadowStrength = (Mathf.Clamp(LightAngle, 20, 80) - 20) / 60;
+        Mp.SceneLight[0].transform.localRotation = Quaternion.Euler(LightAngle, 0, 0);
+        Mp.SceneLight[0].shadowStrength = (Mathf.Clamp(LightAngle, 20, 80) - 20) / 60;
         // 視角設置
         GM.LookPoint.transform.rotation = Quaternion.Euler(0, CameraRotation, 0);
         GM.MainCharScp.LookRotateMove(CameraRotation);

@@ -17,10 +17,10 @@ public class Maping : MonoBehaviour
     public GameManager GM;
     public GameObject Cell_GO;
     public GameObject Mothers;
-    public Light[] SenceLight;
+    public Light[] SceneLight;
 
     public GameObject GameUI;
-    public Image Am_Fliter;
+    public Image Am_Filter;
     public GameObject Plat;
     public GameObject PlatDiv;
     public List<GameObject> DecorationList;
@@ -309,7 +309,7 @@ public class Maping : MonoBehaviour
 
     public void StartMap()
     {
-        GM.SavingPoverScp.UnPause();
+        GM.SavingPowerScp.UnPause();
         GM.LookPoint.transform.DOKill();
         GM.UIClickScp.CloseAddView();
         FadeControl(false);

@@ -104,7 +104,7 @@ public class CellBehaviour : MonoBehaviour
                 MyVB.transform.localScale = transform.lossyScale * 0.7f;
                 MyVB.transform.SetParent(VBAnimator.transform);
                 MyVB.transform.localPosition = Vector3.up * 1f;
-                GM.SetvalueBallMat(MyVB, value);
+                GM.SetValueBallMat(MyVB, value);
             }
             _Value = value;
         }

@@ -33,7 +33,7 @@ public class GameManager : MonoBehaviour {
 
     public Maps Maps;
 
-    public SavingPower SavingPoverScp;
+    public SavingPower SavingPowerScp;
 
     //場景宣告
     [Space]
@@ -100,7 +100,7 @@ public class GameManager : MonoBehaviour {
 
     //DarkMod
     [HideInInspector]
-    public float Am_Fliter_Alpha;
+    public float Am_Filter_Alpha;
 
     //TestUseValue
     private Vector3 Vel;
@@ -178,12 +178,12 @@ public class GameManager : MonoBehaviour {
         switch ((int)PlatformSelect) {
             case (int)PlatformList.PC:
                 //設定燈光
-                MapingScp.SenceLight[0].intensity = 0.9f;     //方向光亮度
-                MapingScp.SenceLight[0].shadowBias = 0;     //陰影位置
-                MapingScp.SenceLight[0].shadows = LightShadows.Soft;
+                MapingScp.SceneLight[0].intensity = 0.9f;     //方向光亮度
+                MapingScp.SceneLight[0].shadowBias = 0;     //陰影位置
+                MapingScp.SceneLight[0].shadows = LightShadows.Soft;
 
                 //DarkMod
-                Am_Fliter_Alpha = 0.5f;
+                Am_Filter_Alpha = 0.5f;
 
                 //電力提示直打叉
                 BatteryScp.IsBattery = false;
@@ -194,12 +194,12 @@ public class GameManager : MonoBehaviour {
                 break;
             case (int)PlatformList.OSX:
                 //設定燈光
-                MapingScp.SenceLight[0].intensity = 0.5f;     //方向光亮度
-                MapingScp.SenceLight[0].shadowBias = 0;     //陰影位置
-                MapingScp.SenceLight[0].shadows = LightShadows.Soft;
+                MapingScp.SceneLight[0].intensity = 0.5f;     //方向光亮度
+                MapingScp.SceneLight[0].shadowBias = 0;     //陰影位置
+                MapingScp.SceneLight[0].shadows = LightShadows.Soft;
 
                 //DarkMod
-                Am_Fliter_Alpha = 0.5f;
+                Am_Filter_Alpha = 0.5f;
 
                 //電力提示直打叉
                 BatteryScp.IsBattery = false;
@@ -210,31 +210,31 @@ public class GameManager : MonoBehaviour {
                 break;
 
             case (int)PlatformList.Android:
-                MapingScp.SenceLight[0].intensity = 0.5f;     //方向光亮度
+                MapingScp.SceneLight[0].intensity = 0.5f;     //方向光亮度
 
                 //陰影
-                MapingScp.SenceLight[0].shadowBias = 1.02f;     //陰影位置
+                MapingScp.SceneLight[0].shadowBias = 1.02f;     //陰影位置
 
                 //DarkMod
-                Am_Fliter_Alpha = 1;
+                Am_Filter_Alpha = 1;
 
                 //電力提示直打叉
                 BatteryScp.IsBattery = true;
                 break;
             case (int)PlatformList.iPad:
-                MapingScp.SenceLight[0].intensity = 0.5f;     //方向光亮度
+                MapingScp.SceneLight[0].intensity = 0.5f;     //方向光亮度
 
                 //陰影
-                MapingScp.SenceLight[0].shadowBias = 1.02f;     //陰影位置
+                MapingScp.SceneLight[0].shadowBias = 1.02f;     //陰影位置
 
                 //DarkMod
-                Am_Fliter_Alpha = 1;
+                Am_Filter_Alpha = 1;
 
                 //電力提示直打叉
                 BatteryScp.IsBattery = false;
 
                 //Shadow Mod on
-                MapingScp.SenceLight[0].shadows = LightShadows.Soft;
+                MapingScp.SceneLight[0].shadows = LightShadows.Soft;
                 break;
         }
     }
@@ -253,7 +253,7 @@ public class GameManager : MonoBehaviour {
             case (int)DeviceSizeList.XL:
                 UIClickScp.Hole.transform.localScale = Vector3.one * 1.7f;
                 //亮度
-                MapingScp.SenceLight[0].shadows = LightShadows.Soft;
+                MapingScp.SceneLight[0].shadows = LightShadows.Soft;
             break;
         }
     }
@@ -325,7 +325,7 @@ public class GameManager : MonoBehaviour {
     /// </summary>
     /// <param name="MyVB"></param>
     /// <param name="value"></param>
-    public void SetvalueBallMat(GameObject MyVB, int value) {
+    public void SetValueBallMat(GameObject MyVB, int value) {
         Transform t = MyVB.transform;
         for (int i = 0; i < t.childCount; i++) {
             MeshRenderer MR = t.GetChild(i).GetComponent<MeshRenderer>();
@@ -339,7 +339,7 @@ public class GameManager : MonoBehaviour {
                     MR.sharedMaterial = Material_PN[value > 0 ? 0:1];
                 }
             } else {
-                SetvalueBallMat(t.GetChild(i).gameObject, value);
+                SetValueBallMat(t.GetChild(i).gameObject, value);
             }
         }
     }

@@ -479,12 +479,12 @@ public class MainCharScript : MonoBehaviour {
             GM.AudioScp.PlaySound("ClickSelf", 1f);
             MoveLock = true;
             P.transform.localScale = Vector3.one * P.transform.localScale.x;
-            P.transform.DOPunchScale(Vector3.down * 0.5f, CharClickAinTime, 1, 1f);
-            GM.MapingScp.SetMoveLock(false, CharClickAinTime);
+            P.transform.DOPunchScale(Vector3.down * 0.5f, CharClickAniTime, 1, 1f);
+            GM.MapingScp.SetMoveLock(false, CharClickAniTime);
         }
     }
 
-    public float CharClickAinTime;
+    public float CharClickAniTime;
     #endregion
 
     #region TestingObj

@@ -105,7 +105,7 @@ public class UI_Click : MonoBehaviour
 	public CanvasGroup NotiBox;
 	public Text NotiTxt;
 	RectTransform NotiBoxRect;
-	LocalLanguage NotiLoaclL;
+	LocalLanguage NotiLocalL;
 
 	string LastT;
 	int _NotiTimes;
@@ -179,7 +179,7 @@ public class UI_Click : MonoBehaviour
 		if(!MapScroll.GetComponent<Mask>().enabled){MapScroll.GetComponent<Mask>().enabled = true;}
 
 		NotiBoxRect = NotiBox.GetComponent<RectTransform>();
-		NotiLoaclL = NotiTxt.GetComponent<LocalLanguage>();
+		NotiLocalL = NotiTxt.GetComponent<LocalLanguage>();
 
 		ShineImg = GameManager.GM.UIClickScp.MapPoolShine.GetComponent<Image>();
 	}
@@ -329,7 +329,7 @@ public class UI_Click : MonoBehaviour
 		else
 		{
 			ResetNoti();
-			if(!NotiLoaclL.SetKey(T))
+			if(!NotiLocalL.SetKey(T))
 			{
 				NotiTxt.text = T;
 			}
@@ -612,13 +612,13 @@ public class UI_Click : MonoBehaviour
 
 	public void EnableShadow()
 	{
-		if(GM.MapingScp.SenceLight[0].shadows == LightShadows.None)
+		if(GM.MapingScp.SceneLight[0].shadows == LightShadows.None)
 		{
-			GM.MapingScp.SenceLight[0].shadows = LightShadows.Hard;
+			GM.MapingScp.SceneLight[0].shadows = LightShadows.Hard;
 		}
 		else
 		{
-			GM.MapingScp.SenceLight[0].shadows = LightShadows.None;
+			GM.MapingScp.SceneLight[0].shadows = LightShadows.None;
 		}
 	}
 	

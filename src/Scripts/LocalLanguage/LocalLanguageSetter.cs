@@ -2,8 +2,8 @@ using UnityEngine;
 using System.Collections.Generic;
 
 public class LocalLanguageSetter {
-    public delegate void LoaclSetFunc();        //各腳本的重新正名結婚函式
-    public LoaclSetFunc LocalFunc;              //結婚證書
+    public delegate void LocalSetFunc();        //各腳本的重新正名結婚函式
+    public LocalSetFunc LocalFunc;              //結婚證書
 
     public static LocalLanguageSetter Setter;         //結婚申請人
     public Dictionary<string,string> LanguageString;           //語言本
@@ -23,7 +23,7 @@ public class LocalLanguageSetter {
 
         LocalLanguage.Setter = this;
 
-        LocalFunc = new LoaclSetFunc(EmptyFunc);
+        LocalFunc = new LocalSetFunc(EmptyFunc);
         SetLanguage(0);
     }
 

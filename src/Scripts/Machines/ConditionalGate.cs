@@ -18,7 +18,7 @@ public class ConditionalGate : Machine {
                 ValueBall.transform.localScale = ValueObj.transform.lossyScale * 0.7f;
                 ValueBall.transform.SetParent(ValueObj.transform);
                 ValueBall.transform.localPosition = Vector3.up * 0f;
-                GM.SetvalueBallMat(ValueBall,value);
+                GM.SetValueBallMat(ValueBall,value);
             }
         }
     }
