@@ -127,10 +127,10 @@ public class MapStruct
                 MapList.Add(sp[i]);
             }
         }
-        CellMap = new int[20, 15];
-        for (int i = 0; i < 20; i++)
+        CellMap = new int[Maping.MapW, Maping.MapH];
+        for (int i = 0; i < Maping.MapW; i++)
         {
-            for (int j = 0; j < 15; j++)
+            for (int j = 0; j < Maping.MapH; j++)
             {
                 CellMap[i, j] = int.Parse(MapList[i][j].ToString());
             }
@@ -139,7 +139,7 @@ public class MapStruct
         
         //===== CellHeight ======
         #region Cell細胞高度地圖 讀取
-        CellHeight = new int[20, 15];
+        CellHeight = new int[Maping.MapW, Maping.MapH];
         if (xmlDoc["Map.CellHeight"] != null)
         {
             string[] sp2 = xmlDoc["Map.CellHeight"].Content.Replace("\t", string.Empty).Replace(" ", string.Empty).Split('\n');
@@ -150,19 +150,19 @@ public class MapStruct
                 if (sp2[i].Length > 5)
                     MapList2.Add(sp2[i]);
             }
-            for (int i = 0; i < 20; i++)
+            for (int i = 0; i < Maping.MapW; i++)
             {
                 if (MapList2[i] == null)
                     continue;
-                for (int j = 0; j < 15; j++)
+                for (int j = 0; j < Maping.MapH; j++)
                 {
                     CellHeight[i, j] = HeightComparison[MapList2[i][j].ToString()];
                 }
             }
         }else{
-            for (int i = 0; i < 20; i++)
+            for (int i = 0; i < Maping.MapW; i++)
             {
-                for (int j = 0; j < 15; j++)
+                for (int j = 0; j < Maping.MapH; j++)
                 {
                     CellHeight[i, j] = 0;
                 }
@@ -323,16 +323,16 @@ public class MapStruct
             };
 
             // 日光角度
-            ITree Light = Start.GetItem("Light");
-            LightAngle = Light == null ? 45f : NullCheck(Light["angle"], 45f);
+            ITree LightNode = Start.GetItem("Light");
+            LightAngle = LightNode == null ? 45f : NullCheck(LightNode["angle"], 45f);
 
             // 視角設置
-            ITree Camera = Start.GetItem("Camera");
-            CameraRotation = Camera == null ? 50f : NullCheck(Camera["rotation"], 50f);
+            ITree CameraNode = Start.GetItem("Camera");
+            CameraRotation = CameraNode == null ? 50f : NullCheck(CameraNode["rotation"], 50f);
 
             // 地板預設
-            ITree Platad = Start.GetItem("Plat");
-            string NewPath = Platad == null ? string.Empty : NullCheck(Platad["path"], string.Empty);
+            ITree PlatNode = Start.GetItem("Plat");
+            string NewPath = PlatNode == null ? string.Empty : NullCheck(PlatNode["path"], string.Empty);
             if (NewPath != string.Empty)
                 Plat = Resources.Load<GameObject>(HeadPath(NewPath, "Decoration/Plat/"));
         }
@@ -454,9 +454,9 @@ public class MapStruct
         // 細胞設置
         if (!IsRestart)
         {
-            for (int j = 0; j < 20; j++)
+            for (int j = 0; j < Maping.MapW; j++)
             {
-                for (int i = 0; i < 15; i++)
+                for (int i = 0; i < Maping.MapH; i++)
                 {
                     int cell = CellMap[j, i];
                     CellBehaviour TargetCell = Cell.Net[j, i];
@@ -551,7 +551,7 @@ public class MapStruct
                 GameObject SoundEffectOBJ = Resources.Load(n) as GameObject;
                 if (SoundEffectOBJ != null)
                 {
-                    GameObject add = GameObject.Instantiate (SoundEffectOBJ) as GameObject;
+                    GameObject add = GameObject.Instantiate (SoundEffectOBJ);
                     Mp.SoundObjectList.Add(add);
                     add.transform.SetParent(GM.SoundDiv.transform);
                 }
@@ -616,8 +616,7 @@ public class MapStruct
         #region CookieFloor
         foreach (ITree ChildNode in GetMachineList("CookieFloor"))
         {
-            Machine Add = GetAddMachine(ChildNode, 5);
-            CookieFloor Machine_MK = (CookieFloor)Add;
+            CookieFloor Machine_MK = (CookieFloor)GetAddMachine(ChildNode, 5);
 
             Machine_MK.useTimes = NullCheck(ChildNode["useTimes"], 1);
 
@@ -629,8 +628,7 @@ public class MapStruct
         #region Piston
         foreach (ITree ChildNode in GetMachineList("Piston"))
         {
-            Machine Add = GetAddMachine(ChildNode, 2);
-            Piston Machine_MK = (Piston)Add;
+            Piston Machine_MK = (Piston)GetAddMachine(ChildNode, 2);
 
             Machine_MK.IsStand = NullCheck(ChildNode["isStand"], false);
 
@@ -642,8 +640,7 @@ public class MapStruct
         #region PistonSwitch
         foreach (ITree ChildNode in GetMachineList("PistonSwitch"))
         {
-            Machine Add = GetAddMachine(ChildNode, 3);
-            PistonSwitch Machine_MK = (PistonSwitch)Add;
+            PistonSwitch Machine_MK = (PistonSwitch)GetAddMachine(ChildNode, 3);
 
             List<CellPos> TheList = new List<CellPos>();
 
@@ -666,8 +663,7 @@ public class MapStruct
         #region WormHole
         foreach (ITree ChildNode in GetMachineList("WormHole"))
         {
-            Machine Add = GetAddMachine(ChildNode, 6);
-            WormHole Machine_MK = (WormHole)Add;
+            WormHole Machine_MK = (WormHole)GetAddMachine(ChildNode, 6);
 
             Machine_MK.LinkPos = GetXMLCellPos(ChildNode.GetItem("LinkCell"));
 
@@ -680,9 +676,7 @@ public class MapStruct
         // 召喚機關
         foreach (ITree ChildNode in GetMachineList("ConditionalGate"))
         {
-            Machine Add = GetAddMachine(ChildNode, 1);
-
-            ConditionalGate Machine_MK = (ConditionalGate)Add;
+            ConditionalGate Machine_MK = (ConditionalGate)GetAddMachine(ChildNode, 1);
 
             Machine_MK.nextMap = NullCheck(ChildNode["goto"], string.Empty);
 
@@ -697,9 +691,7 @@ public class MapStruct
         // 召喚機關
         foreach (ITree ChildNode in GetMachineList("Bridge"))
         {
-            Machine Add = GetAddMachine(ChildNode, 4);
-
-            Bridge Machine_MK = (Bridge)Add;
+            Bridge Machine_MK = (Bridge)GetAddMachine(ChildNode, 4);
 
             Machine_MK.LinkIndex = int.Parse(ChildNode["index"]);
             Machine_MK.SendPos = GetXMLCellPos(ChildNode.GetItem("SendCell"));
@@ -714,9 +706,7 @@ public class MapStruct
         // 召喚機關
         foreach (ITree ChildNode in GetMachineList("Converter"))
         {
-            Machine Add = GetAddMachine(ChildNode, 7);
-
-            Converter Machine_MK = (Converter)Add;
+            Converter Machine_MK = (Converter)GetAddMachine(ChildNode, 7);
 
             Machine_MK.Initialize();
         }
@@ -729,13 +719,9 @@ public class MapStruct
         {
             // 0 =>= 出現機率設置
             float Display = NullCheck(ChildNode["display"], 0f);
-            float Random_C = Random.value;
-
-            if(Random_C <= Display)
+            if(Random.value <= Display)
             {
-                Machine Add = GetAddMachine (ChildNode, 8);
-
-                MagicBook Machine_MK = (MagicBook)Add;
+                MagicBook Machine_MK = (MagicBook)GetAddMachine(ChildNode, 8);
 
                 foreach (ITree ModelNode in ChildNode.GetItems("Model"))//model節點=>sawp
                 {
@@ -812,8 +798,7 @@ public class MapStruct
 
                     if (DecB != null && isNPC)
                     {
-                        NPC DecBB = (NPC)DecB;
-                        DecBB.Initialize();
+                        ((NPC)DecB).Initialize();
                     }
                 }
             }
@@ -849,18 +834,17 @@ public class MapStruct
     {
         if (Attr == null)
             return Default;
-        string attr = Attr;
 
-        if (new Regex(@"\d+~\d+").IsMatch(attr))
+        if (new Regex(@"\d+~\d+").IsMatch(Attr))
         {
-            string[] GetItem = attr.Split('~');
-            float min = float.Parse(GetItem[0]);
-            float max = float.Parse(GetItem[1]);
+            string[] MinMax = Attr.Split('~');
+            float min = float.Parse(MinMax[0]);
+            float max = float.Parse(MinMax[1]);
             return Random.Range(min, max);
         }
-        else if (new Regex(@"\d+").IsMatch(attr))
+        else if (new Regex(@"\d+").IsMatch(Attr))
         {
-            return float.Parse(attr);
+            return float.Parse(Attr);
         }
         else
             return Default;// 什麼都不是
@@ -870,18 +854,17 @@ public class MapStruct
     {
         if (Attr == null)
             return Default;
-        string attr = Attr;
 
-        if (new Regex(@"\d{1,}~\d{1,}").IsMatch(attr))
+        if (new Regex(@"\d{1,}~\d{1,}").IsMatch(Attr))
         {
-            string[] GetItem = attr.Split('~');
-            int min = int.Parse(GetItem[0]);
-            int max = int.Parse(GetItem[1]);
+            string[] MinMax = Attr.Split('~');
+            int min = int.Parse(MinMax[0]);
+            int max = int.Parse(MinMax[1]);
             return Random.Range(min, max);
         }
-        else if (new Regex(@"\d{1,}").IsMatch(attr))
+        else if (new Regex(@"\d{1,}").IsMatch(Attr))
         {
-            return int.Parse(attr);
+            return int.Parse(Attr);
         }
         else
             return Default;// 什麼都不是
@@ -924,9 +907,9 @@ public class MapStruct
 
     Color HexColor(string hex)
     {
-        Color OOO = Color.black;
-        ColorUtility.TryParseHtmlString(hex, out OOO);
-        return OOO;
+        Color Clr = Color.black;
+        ColorUtility.TryParseHtmlString(hex, out Clr);
+        return Clr;
     }
 
     string ColorHex(Color Clr)

@@ -51,18 +51,18 @@ public class ThemeMapNameSetter : MonoBehaviour {
 
             if (TextModel != null)
             {//文字產生
-                GameObject TempTextButton = Instantiate(TextModel);
-                PieceScp.PieceText = TempTextButton;
-                TempTextButton.name = "MapName";
-                TempTextButton.transform.SetParent(TheChild.transform);
-                TempTextButton.SetActive(true);
+                GameObject MapNameObj = Instantiate(TextModel);
+                PieceScp.PieceText = MapNameObj;
+                MapNameObj.name = "MapName";
+                MapNameObj.transform.SetParent(TheChild.transform);
+                MapNameObj.SetActive(true);
 
-                LocalLanguage LocalLanguage = TempTextButton.GetComponent<LocalLanguage>();
+                LocalLanguage LocalLanguage = MapNameObj.GetComponent<LocalLanguage>();
                 LocalLanguage.SetKey("Map" + TheMapKey, TheMapKey);
 
-                Text Button = TempTextButton.GetComponent<Text>();
-                Button.rectTransform.anchoredPosition3D = OutText.rectTransform.anchoredPosition3D;
-                Button.rectTransform.localScale = OutText.rectTransform.localScale;
+                Text MapNameText = MapNameObj.GetComponent<Text>();
+                MapNameText.rectTransform.anchoredPosition3D = OutText.rectTransform.anchoredPosition3D;
+                MapNameText.rectTransform.localScale = OutText.rectTransform.localScale;
             }
 
             if(PieceScp.LineLinker.Length > 0)

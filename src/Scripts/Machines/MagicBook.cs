@@ -27,14 +27,14 @@ public class MagicBook : Machine {
         if (Enable && IsNeighbor()) {
 
             //打亂
-            MagicBookObj RandModel_Path;
-            string CheckerStr = Preference.Get("ModelPath","Rabbit");
-            if (ModelList.Count == 1 && ModelList[0].Path == CheckerStr) {
-                RandModel_Path = ModelList[0];
+            MagicBookObj RandModel;
+            string NowModelPath = Preference.Get("ModelPath","Rabbit");
+            if (ModelList.Count == 1 && ModelList[0].Path == NowModelPath) {
+                RandModel = ModelList[0];
             } else {
                 do{
-                    RandModel_Path = ModelList[Random.Range(0, ModelList.Count)];
-                }while(RandModel_Path.Path == CheckerStr);
+                    RandModel = ModelList[Random.Range(0, ModelList.Count)];
+                }while(RandModel.Path == NowModelPath);
             }
 
             //跳一下
@@ -46,13 +46,13 @@ public class MagicBook : Machine {
             Sequence ColorOn = DOTween.Sequence()
             .Append(GM.MainCharScp.P.transform.DOShakeScale(1f, 1f, 10, 90f))
             .AppendCallback(()=> {
-                GM.MainCharScp.SetCharModel(RandModel_Path.Path);
-                GM.MainCharScp.SetHeadValue(RandModel_Path.IsShowHeadValue);
+                GM.MainCharScp.SetCharModel(RandModel.Path);
+                GM.MainCharScp.SetHeadValue(RandModel.IsShowHeadValue);
                 Enable = false;     //關閉
             })
             .Append(GM.MainCharScp.P.transform.DOShakeScale(1f, 0.5f, 10, 90f))
             .AppendCallback(() => {
-                GM.AchiAddOnce("MagicBook_"+ RandModel_Path.Path.Replace("Decoration/",string.Empty));
+                GM.AchiAddOnce("MagicBook_"+ RandModel.Path.Replace("Decoration/",string.Empty));
                 CB.CanAcross = true;
             });
             //表演開始
