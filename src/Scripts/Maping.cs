@@ -247,9 +247,9 @@ public class Maping : MonoBehaviour
     {
         if (Delay == 0)
         {
-            float _ = FadeControl(true, 0, FadeTime);
+            float FadeEnd = FadeControl(true, 0, FadeTime);
             Maps.NowMapMember = GM.Maps[Index];
-            StartCoroutine(ResetMap_PrepareMap_StartMap(_ / 2, _ / 2, CellH));
+            StartCoroutine(ResetMap_PrepareMap_StartMap(FadeEnd / 2, FadeEnd / 2, CellH));
         }
         else
         {
@@ -388,8 +388,8 @@ public class Maping : MonoBehaviour
 
         GM.Set_Act(GameUI, !FadeShow, SetActTime);
 
-        float EndZ = 10 + 2 * (FadeShow ? 1 : 0);
-        GM.MainCam.transform.DOLocalMoveY(EndZ, FadeTime);
+        float EndY = GameManager.CameraPosY + 2 * (FadeShow ? 1 : 0);
+        GM.MainCam.transform.DOLocalMoveY(EndY, FadeTime);
 
         SetMoveLock(FadeShow, WaitTime);
         return FadeTime + Delay;
@@ -482,10 +482,6 @@ public class MapMember
     public string Maker;
     public MapStruct Map;
 
-    public MapMember()
-    {
-    }
-
     public bool HasMap => Map != null;
 }
 public class MasterControl : MonoBehaviour
@@ -494,9 +490,6 @@ public class MasterControl : MonoBehaviour
     private GameManager GM;
     [SerializeField]
     private UI_Click UIClickScp;
-     public MasterControl()
-    {
-    }
 
 	
 	public void OpenAllMap()
@@ -539,10 +532,6 @@ public class Dialog : MonoBehaviour
     public List<Sentence> Sentences;
 
     public string[] EditorSentence;
-
-    public Dialog()
-    {
-    }
 
     private void Start()
     {
@@ -639,10 +628,6 @@ public class NPC : DecorationBehaviour
 
     public float ModelScale = 1f;
 
-    public NPC()
-    {
-    }
-
     public void Initialize()
     {
         GM = GameManager.GM;
@@ -727,20 +712,20 @@ public class NPC : DecorationBehaviour
             string NowIndex = string.Empty;
             string TmpStr;
             var TmpDic = new Dictionary<string, List<string>>();
-            foreach (string _ in Sen)
+            foreach (string Line in Sen)
             {
-                int Inx = _.IndexOf("=");
+                int Inx = Line.IndexOf("=");
                 if (Inx == -1) continue;
 
                 //Catch
-                string Left = _.Substring(0, Inx);
+                string Left = Line.Substring(0, Inx);
 
                 //Clean
                 Left = Left.Replace("\r","");
                 Left = Left.Replace("\t","");
                 Left = Left.Trim();
 
-                TmpStr = _.Substring(Inx + 1);
+                TmpStr = Line.Substring(Inx + 1);
 
                 TmpStr = TmpStr.Replace("\r", "");
                 TmpStr = TmpStr.Replace("\t", "");
@@ -773,15 +758,15 @@ public class NPC : DecorationBehaviour
             //DialogText
             if (TmpDic.Count > 0)
             {
-                foreach (string _ in NPCDialogs.Keys)
+                foreach (string Key in NPCDialogs.Keys)
                 {
-                    NPCDialogs[_].ClearDialog();
-                    NPCDialogs[_].SetDialog(TmpDic[_]);
-                    if (NPCDialogs[_].NextIndex != string.Empty)
+                    NPCDialogs[Key].ClearDialog();
+                    NPCDialogs[Key].SetDialog(TmpDic[Key]);
+                    if (NPCDialogs[Key].NextIndex != string.Empty)
                     {
-                        NPCDialogs[_].SetDialog("[Next=" + NPCDialogs[_].NextIndex + "]");
+                        NPCDialogs[Key].SetDialog("[Next=" + NPCDialogs[Key].NextIndex + "]");
                     }
-                    NPCDialogs[_].SetDialog(NPCDialogs[_].ScriptSentence);
+                    NPCDialogs[Key].SetDialog(NPCDialogs[Key].ScriptSentence);
                 }
             }
         }
@@ -993,9 +978,6 @@ public class SavingPower : MonoBehaviour
     [SerializeField]
     private CanvasGroup PauseDiv;
 
-    public SavingPower()
-    {
-    }
     private static float TargetWaitingTime = 10f;
 
     private void Start()
