@@ -39,10 +39,10 @@ public class CellBehaviour : MonoBehaviour
         get { return _Height; }
         set
         {
-            if (transform.localPosition.y != (float)value * 0.1f)
+            if (transform.localPosition.y != value * 0.1f)
             {
                 _Height = value;
-                transform.localPosition = new Vector3(transform.localPosition.x, (float)value * 0.1f, transform.localPosition.z);
+                transform.localPosition = new Vector3(transform.localPosition.x, value * 0.1f, transform.localPosition.z);
             }
         }
     }
@@ -100,7 +100,7 @@ public class CellBehaviour : MonoBehaviour
                     Destroy(MyVB);
                 }
                 SetVBAnimator(true);
-                MyVB = Instantiate(GM.ValueBallPrefab[CellValue], transform.position, Quaternion.Euler(0, 60 * Random.Range(0, 6), 0)) as GameObject;
+                MyVB = Instantiate(GM.ValueBallPrefab[CellValue], transform.position, Quaternion.Euler(0, 60 * Random.Range(0, GameManager.CellSideCount), 0)) as GameObject;
                 MyVB.transform.localScale = transform.lossyScale * 0.7f;
                 MyVB.transform.SetParent(VBAnimator.transform);
                 MyVB.transform.localPosition = Vector3.up * 1f;

@@ -58,10 +58,10 @@ public class MainCharScript : MonoBehaviour {
         set {
             if (value == 0) {
                 GM.Noti("Noti_ValueZero", 10f);
-            } else if (Mathf.Abs(value) > 5) {
+            } else if (Mathf.Abs(value) > MaxCharValue) {
                 GM.Noti("Noti_ValueOver", 10f);
             }
-            if (Mathf.Abs(value) > 5) {
+            if (Mathf.Abs(value) > MaxCharValue) {
                 value = 0;
             }
             _MainValue = value;
@@ -184,7 +184,7 @@ public class MainCharScript : MonoBehaviour {
     private void Update() {
         if (IsLookRotate) {
             // 測試用
-            if (LookRotate > 360.0f || LookRotate < 0.0f) { LookRotate = (float)((double)LookRotate % (double)360); }
+            if (LookRotate > 360.0f || LookRotate < 0.0f) { LookRotate %= 360; }
             LookRotateMove(LookRotate);
         }
         if (MainValue != 0) {
@@ -266,27 +266,27 @@ public class MainCharScript : MonoBehaviour {
         if (TargetCB.tag != "Cell") { return false; } // 如果目標不是Cell
         if (IsRun || MoveLock || !TargetCB.gameObject.activeInHierarchy) { return false; }
         if (GM.MainCell.IsNeighbor(TargetCB.Pos) && TargetCB.CanAcross) {
-            if (Mathf.Abs(TargetCB.Height - GM.MainCell.Height) < 8) {
+            if (Mathf.Abs(TargetCB.Height - GM.MainCell.Height) < GameManager.MoveBarrierHeight) {
                 MainBallTP(TargetCB);
                 return true;
             }
         }
         return false;
     }
-    public void MainBallTP(CellBehaviour TargetCB, bool IsTemplate = false, bool IsTouch = true) {
+    public void MainBallTP(CellBehaviour TargetCB, bool IsTeleport = false, bool IsTouch = true) {
         if (TargetCB.tag != "Cell" || GM.MainCell == TargetCB) {
             return;
         }
         bool isDied = IsDiedValue(MainValue, TargetCB.Value);
         bool IsNotSelf = GM.MainCell != TargetCB;
 
-        if (IsTemplate || !isDied) {
+        if (IsTeleport || !isDied) {
             HistoryCell = new CellBehaviour[] { GM.MainCell, TargetCB };
             Target = TargetCB.transform.position;
             GM.MainCell = TargetCB;
         }
         // 如果是傳送
-        if (IsTemplate) {
+        if (IsTeleport) {
             MoveTime = 0f;
             MainChar.transform.DOKill();
             MainChar.transform.position = TargetCB.transform.position;
@@ -332,7 +332,7 @@ public class MainCharScript : MonoBehaviour {
                     SetOnCell();
                 });
             }
-            base.Invoke("CallRunFinish", MoveTime);
+            Invoke("CallRunFinish", MoveTime);
             RunStartEvent();
 
         }
@@ -393,7 +393,7 @@ public class MainCharScript : MonoBehaviour {
         return IsDiedValue(Result);
     }
     public bool IsDiedValue(int NowV) {
-        if (Mathf.Abs(NowV) > 5 || NowV == 0) {
+        if (Mathf.Abs(NowV) > MaxCharValue || NowV == 0) {
             return true;
         } else {
             return false;
@@ -415,11 +415,11 @@ public class MainCharScript : MonoBehaviour {
             };
         }
         int[] TargetPos = PolyNet[Forward];
-        bool Iscpu = MainBallMove(Cell.Net[Cnt.x + TargetPos[0], Cnt.y + TargetPos[1]]);
-        if (!Iscpu) { 
+        bool IsMoved = MainBallMove(Cell.Net[Cnt.x + TargetPos[0], Cnt.y + TargetPos[1]]);
+        if (!IsMoved) { 
             Debug.LogWarning("KeyCode Move Fail"); 
         }
-        return Iscpu;
+        return IsMoved;
     }
 
     #endregion

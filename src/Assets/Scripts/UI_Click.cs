@@ -458,9 +458,7 @@ public class UI_Click : MonoBehaviour
 	
 	public void CloseAddView()
 	{
-		float A = 0;
-		float B = 0.3f;
-		AddViewBox.GetComponent<CanvasGroup>().DOFade(0,Random.Range(A,B));
+		AddViewBox.GetComponent<CanvasGroup>().DOFade(0,Random.Range(0f,0.3f));
 		
 		for(int i=0; i < BallViewer.Length; i++)
 		{

@@ -12,7 +12,7 @@ public class ConditionalGate : Machine {
         get{ return _ConditionalValue;}
         set{
             _ConditionalValue = value;
-            int Newv = Mathf.Clamp(Mathf.Abs(value),0,5);
+            int Newv = Mathf.Clamp(Mathf.Abs(value),0,MainCharScript.MaxCharValue);
             if (Newv != 0) {
                 GameObject ValueBall = Instantiate(GM.ValueBallPrefab[Newv],ValueObj.transform.position,Quaternion.identity) as GameObject;
                 ValueBall.transform.localScale = ValueObj.transform.lossyScale * 0.7f;
