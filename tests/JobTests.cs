@@ -2,7 +2,7 @@ using System.Linq;
 using UnityEngine;
 using Xunit;
 
-/// <summary> One test for each job of JOBS.md, run through the Player's scene and commands. </summary>
+/// <summary> One test for each of the game's jobs, run through the Player's scene and commands. </summary>
 public class JobTests : PlayerTest
 {
     [Fact]
