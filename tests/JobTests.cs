@@ -1,4 +1,6 @@
+using System.IO;
 using System.Linq;
+using System.Text.RegularExpressions;
 using UnityEngine;
 using Xunit;
 
@@ -30,6 +32,20 @@ public class JobTests : PlayerTest
         Assert.Equal(10, CellAt(5, 4).Height);
         Assert.Equal(3, ((ConditionalGate)CellAt(9, 5).CellMachine).ConditionalValue);
         Assert.Equal(99, Host.Objects.Count(G => G.activeInHierarchy && G.GetComponent<CellBehaviour>() != null));
+        string Dir = Path.Combine(System.AppContext.BaseDirectory, "Resources", "Map");
+        File.WriteAllText(Path.Combine(Dir, "NoStep.xml"), Regex.Replace(File.ReadAllText(Path.Combine(Dir, "0-1.xml")), "<StepValue>.*</StepValue>", ""));
+        MapStruct NoStep = new MapStruct();
+        NoStep.GetMap("Map/NoStep", P.GM);
+        File.Delete(Path.Combine(Dir, "NoStep.xml"));
+        P.Mp.ResetMap();
+        NoStep.SetMap(false);
+        Assert.Equal(1, P.Char.StepValue);
+        Restart();
+        P.GM.MapGateScp.ShowMapGate("0-1", 2);
+        Run("wait 1");
+        Assert.False(P.GM.MapGateScp.IsGateShow);
+        Run("wait 2");
+        Assert.True(P.GM.MapGateScp.IsGateShow);
     }
 
     [Fact]
@@ -98,6 +114,10 @@ public class JobTests : PlayerTest
         Assert.Equal(new CellPos(3, 6), At);
         Lowered.SetStandPos(false);
         Assert.Equal(0f, Lowered.Model.transform.localPosition.y);
+        Lowered.StandToggle(1);
+        Assert.False(Lowered.IsStand);
+        Run("wait 2");
+        Assert.True(Lowered.IsStand);
     }
 
     [Fact]
@@ -263,9 +283,11 @@ public class JobTests : PlayerTest
         Run("wait 3");
         Assert.True(P.UI.IsAchievementShow);
         Assert.Equal("Achievement_Open", P.UI.AchiAni.Playing);
-        Assert.Equal("通過第一個關卡", P.UI.AchiKey.TargetText.text);
+        Assert.Equal("步數歸零時抵達閘門", P.UI.AchiKey.TargetText.text);
         Assert.True(P.Achi.AchiUIList["ZeroGate"].Active);
         Assert.True(P.Achi.AchiUIList["FirstPass"].Active);
+        Run("press AchiClose", "wait 1");
+        Assert.Equal("通過第一個關卡", P.UI.AchiKey.TargetText.text);
         Run("press AchiClose", "wait 1");
         Assert.False(P.UI.IsAchievementShow);
         Assert.False(P.UI.AchiAni.gameObject.activeSelf);
@@ -294,8 +316,9 @@ public class JobTests : PlayerTest
         Run("press CleanHistory");
         Assert.False(P.UI.PieceList["0-2"].IsAct);
         Assert.All(P.Achi.AchiUIList.Values, E => Assert.False(E.Active));
+        GameObject Model = P.Char.P.transform.GetChild(0).gameObject;
         Run("press SetModel", "wait 1");
-        Assert.Equal("Decoration/Rabbit", Preference.Get("ModelPath"));
+        Assert.Same(Model, P.Char.P.transform.GetChild(0).gameObject);
     }
 
     [Fact]
@@ -305,7 +328,9 @@ public class JobTests : PlayerTest
         Run("press Pause", "wait 1");
         Assert.False(P.GM.GameDiv.activeSelf);
         Assert.Contains("[PauseDiv/Paused]", P.Show());
+        Sprite Shot = Host.Objects.First(G => G.name == "FakeGaming").GetComponent<UnityEngine.UI.Image>().sprite;
         Run("press UnPause");
+        Assert.True(Shot == null && Shot.texture == null);
         Assert.True(P.GM.GameDiv.activeSelf);
         Run("pause");
         Assert.True(P.GM.AppContinueDiv.gameObject.activeSelf);

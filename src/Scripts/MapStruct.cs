@@ -346,7 +346,7 @@ public class MapStruct
             StepValue = int.Parse(Step.Content);
         else
         {
-            GM.MainCharScp.StepValue = 1;
+            StepValue = 1;
             Debug.LogError("步數載入失敗！");
         }
         #endregion

@@ -1008,6 +1008,11 @@ public class SavingPower : MonoBehaviour
     public void UnPause()
     {
         GM.GameDiv.SetActive(true);
+        if (FakeGaming.sprite != null)
+        {
+            Destroy(FakeGaming.sprite.texture);
+            Destroy(FakeGaming.sprite);
+        }
         FakeGaming.sprite = null;
         PauseDiv.gameObject.SetActive(false);
         WaitingTime = 0f;

@@ -130,7 +130,9 @@ namespace UnityEngine
             this.name = name;
         }
 
-        public static Sprite Create(Texture2D texture, Rect rect, Vector2 pivot) => new Sprite(texture.name);
+        public Texture2D texture { get; private set; }
+
+        public static Sprite Create(Texture2D texture, Rect rect, Vector2 pivot) => new Sprite(texture.name) { texture = texture };
     }
 
     public class ParticleSystem : Component

@@ -503,7 +503,7 @@ public class MainCharScript : MonoBehaviour {
             }
         }
         DecorationObject CharModel_DecObj = new DecorationObject();
-        if (Last_CharModel_DecObj == CharModel_DecObj) { return; }
+        if (Last_CharModel_DecObj != null && Last_CharModel_DecObj.Path == TargetPath) { return; }
         CharModel_DecObj.Path = TargetPath;
         if (CharModel_DecObj.Model == null) { return; }
         CharModel_DecObj.Model = Instantiate(CharModel_DecObj.Model);

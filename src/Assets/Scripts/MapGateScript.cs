@@ -89,7 +89,7 @@ public class MapGateScript : MonoBehaviour {   //管MapGate門的開啟關上 �
 
     #region Map CG,Title pattern
     public void ShowMapGate(string MapInx, float DelayTime = 0) {
-        PrepareGate(MapInx);
+        PrepareGate(MapInx, DelayTime);
     }
     private void PrepareGate (string MapInx, float DelayTime = 0f) {
 

@@ -642,6 +642,7 @@ public class UI_Click : MonoBehaviour
 		if(Achi != null)
 		{
 			AchiWaitingList.Add(Achi);
+			if(IsAchievementShow) return;
 		}
 		if(AchiWaitingList.Count>0)
 		{

@@ -82,7 +82,7 @@ public class Piston : Machine {
         GM.MainCharScp.MoveLock = false;    //繼續移動
     }
     public void StandToggle(float DelayTime = 0) {
-        SetStand(!IsStand);
+        StartCoroutine(GM.MapingScp.Delay(() => SetStand(!IsStand), DelayTime));
     }
 
     private void WaitToAcross() {    //等待角色走完

@@ -19,6 +19,7 @@ public class AmbientSoundBehaviour : MonoBehaviour
     public float Volume = 1;
 
     static AudioManager AudioScp;
+    IEnumerator TickRoutine;
     void Start()
     {
         if (AudioScp == null)
@@ -29,11 +30,11 @@ public class AmbientSoundBehaviour : MonoBehaviour
 
     void TickStart()
     {
-        StartCoroutine(Tick());
+        StartCoroutine(TickRoutine = Tick());
     }
     void TickStop()
     {
-        StopCoroutine(Tick());
+        StopCoroutine(TickRoutine);
     }
     void OnDestroy()
     {
